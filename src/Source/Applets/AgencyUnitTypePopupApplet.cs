@@ -4,18 +4,11 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using Welririx.Core; 
-using Welririx.Utilities;
-using Welririx.Security;
-using Welririx.Security.Authentication;
-using Welririx.Data;
-using Welririx.Core.Utilities;
 using Welririx.Core.Data;
-using Welririx.Core.Security;
 using Welririx.Core.Business;
 using Welririx.UI.Web; 
 using Welririx.UI.Web.Controls;
 using Welririx.Search;
-using Welririx.Log;
 
 namespace Welririx.AssetManagement.AgencyDefined {
     public class AgencyUnitTypePopupApplet : SearchApplet {
@@ -85,12 +78,12 @@ namespace Welririx.AssetManagement.AgencyDefined {
                 DBOperativeCollection effectiveDateCollection = new DBOperativeCollection();
                 column = "AssetTypeUnitType.EffectiveDate";
                 effectiveDateCollection.Add(new IDOperativeByCommonID(schemaNspace, column, ComparisonOperator.Le, ServerApplication.GetDateToday()));
-                effectiveDateCollection.Add(new IDOperativeByCommonID(schemaNspace, column, ComparisonOperator.IsNotNull, null));
+                effectiveDateCollection.Add(new IDOperativeByCommonID(schemaNspace, column, ComparisonOperator.IsNull, null));
 
                 DBOperativeCollection expireDateCollection = new DBOperativeCollection();
                 column = "AssetTypeUnitType.ExpireDate";
                 expireDateCollection.Add(new IDOperativeByCommonID(schemaNspace, column, ComparisonOperator.Gt, ServerApplication.GetDateToday()));
-                expireDateCollection.Add(new IDOperativeByCommonID(schemaNspace, column, ComparisonOperator.IsNotNull, null));
+                expireDateCollection.Add(new IDOperativeByCommonID(schemaNspace, column, ComparisonOperator.IsNull, null));
 
                 where.Add(new IDOpNestCollection(effectiveDateCollection, Concatinator.And));
                 where.Add(new IDOpNestCollection(expireDateCollection, Concatinator.And));

@@ -458,7 +458,7 @@ namespace Welririx.AssetManagement.AgencyDefined
 			IAttributeTypeCollection source = CompList.GetByID(srcBOAttribute) as IAttributeTypeCollection;
 
 			IComponent attribute = null;
-			source.FindByKey(attributeName, ref attribute);
+			source.FindByKey(attributeName, out attribute);
 			if(attribute != null)
 			{
 				destination.Add(attribute);
@@ -857,7 +857,7 @@ namespace Welririx.AssetManagement.AgencyDefined
 			{
 				IAssetTypeCollection assetTypeCollection = CompList.GetByID( collectionName ) as IAssetTypeCollection;
 				IComponent foundAssetType = null;
-				assetTypeCollection.FindByKey( addedAssetType.AssetType, ref foundAssetType );
+				assetTypeCollection.FindByKey( addedAssetType.AssetType, out foundAssetType );
 				if(foundAssetType == null)
 				{
 					assetTypeCollection.Add( addedAssetType );

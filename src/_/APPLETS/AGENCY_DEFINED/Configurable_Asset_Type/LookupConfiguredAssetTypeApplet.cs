@@ -284,7 +284,7 @@ namespace Welririx.AssetManagement.AgencyDefined
             Result result = Result.Success;
             if (parameters != null)
             {
-                if(parameters.ToString().ToUpper().Equals("YES"))
+                if(((Object[])parameters)[0].ToString().ToUpper().Equals("YES"))
                 {
                     foreach (int AssetTypeGlobalKey in _selectedAssetTypes)
                     {
