@@ -92,10 +92,15 @@ namespace Welririx.UI.Web.Controls
 
 		public Result AcceptEdits()
 		{
+			Grid.Page.Print("grid " + Grid.ID + " edits accepted");
+			return Result.Success;
+		}
+
+		internal void ClearPosted()
+		{
 			AddedRows.Clear();
 			UpdatedRows.Clear();
 			DeletedKeys.Clear();
-			return Result.Success;
 		}
 
 		public Result ClearSelections()

@@ -158,7 +158,7 @@ namespace Welririx.UI.Web
 				result += applet.InitialLoad();
 			}
 			if (!result.IsSuccess) Out.WriteLine("result: failed " + result.Code);
-			foreach (Grid grid in session.Page.Controls.OfType<Grid>()) grid.State.AcceptEdits();
+			foreach (Grid grid in session.Page.Controls.OfType<Grid>()) grid.State.ClearPosted();
 			if (session.CloseValues == null)
 			{
 				applet.SaveStateSettings();
