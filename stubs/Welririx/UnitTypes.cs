@@ -114,10 +114,8 @@ namespace Welririx.AssetManagement
 		}
 	}
 
-	public interface IAssetTypeUnitType : IComponent
+	public interface IAssetTypeLink : IComponent
 	{
-		IUnitType UnitType { get; }
-		IUnitOfWork UnitOfWork { get; }
 		IAssetType AssetType { get; }
 		DateTime EffectiveDate { get; set; }
 		DateTime ExpireDate { get; set; }
@@ -125,8 +123,14 @@ namespace Welririx.AssetManagement
 		Result LoadByKey();
 		Result Add();
 		Result Update();
-		Result Update(string oldUnitTypeCode);
 		Result Delete();
+	}
+
+	public interface IAssetTypeUnitType : IAssetTypeLink
+	{
+		IUnitType UnitType { get; }
+		IUnitOfWork UnitOfWork { get; }
+		Result Update(string oldUnitTypeCode);
 	}
 
 	public class AssetTypeUnitType : AssetTypeLink<IUnitType>, IAssetTypeUnitType
@@ -178,17 +182,9 @@ namespace Welririx.AssetManagement
 		}
 	}
 
-	public interface IAssetTypeComponentType : IComponent
+	public interface IAssetTypeComponentType : IAssetTypeLink
 	{
 		IComponentType ComponentType { get; }
-		IAssetType AssetType { get; }
-		DateTime EffectiveDate { get; set; }
-		DateTime ExpireDate { get; set; }
-		Result Load();
-		Result LoadByKey();
-		Result Add();
-		Result Update();
-		Result Delete();
 	}
 
 	public class AssetTypeComponentType : AssetTypeLink<IComponentType>, IAssetTypeComponentType
