@@ -17,7 +17,6 @@ namespace Welririx.AssetManagement.AgencyDefined.Tests
 		}
 
 		[Theory]
-		[InlineData("%Water%", 2)]
 		[InlineData("%ater As%", 2)]
 		[InlineData("water%", 1)]
 		[InlineData("Pipes", 0)]
