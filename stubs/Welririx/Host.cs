@@ -63,7 +63,7 @@ namespace Welririx.UI.Web
 			EventDelegate callback = boxCallback;
 			boxOwner = null;
 			boxCallback = null;
-			if (callback != null) Request(() => Run(owner, true, applet => (Result)callback.Method.Invoke(applet, new object[] { new object[] { button } })));
+			Deliver(owner, callback, new object[] { button });
 		}
 
 		public void Return(params object[] values)
@@ -72,7 +72,19 @@ namespace Welririx.UI.Web
 			EventDelegate callback = popupCallback;
 			popupOwner = null;
 			popupCallback = null;
-			if (callback != null) Request(() => Run(owner, true, applet => (Result)callback.Method.Invoke(applet, new object[] { values })));
+			Deliver(owner, callback, values);
+		}
+
+		private void Deliver(AppletSession owner, EventDelegate callback, object[] values)
+		{
+			if (owner != null && callback != null) Request(() => Run(owner, true, applet => (Result)callback.Method.Invoke(applet, new object[] { values })));
+		}
+
+		private static GridState.GridRow Row(IDictionary<string, string> cells)
+		{
+			GridState.GridRow row = new GridState.GridRow();
+			foreach (var cell in cells) row.Cells.Add(new Cell(cell.Key, cell.Value));
+			return row;
 		}
 
 		public void Set(string control, string value)
@@ -83,16 +95,14 @@ namespace Welririx.UI.Web
 		public void Post(string verb, string grid, IDictionary<string, string> cells)
 		{
 			GridState state = ((Grid)Top.Page.FindContaining(grid)).State;
-			GridState.GridRow row = new GridState.GridRow();
 			if (verb == "select")
 			{
-				row = state.Rows.FirstOrDefault(r => cells.All(c => { Cell cell = r.Cells.GetByInternalColumnID(c.Key); return cell != null && string.Equals(Database.Format(cell.Value), c.Value, StringComparison.OrdinalIgnoreCase); }));
+				GridState.GridRow row = state.Rows.FirstOrDefault(r => cells.All(c => { Cell cell = r.Cells.GetByInternalColumnID(c.Key); return cell != null && string.Equals(Database.Format(cell.Value), c.Value, StringComparison.OrdinalIgnoreCase); }));
 				if (row == null) Out.WriteLine("no such row in " + grid);
 				else if (!state.SelectedRows.Contains(row)) state.SelectedRows.Add(row);
 				return;
 			}
-			foreach (var cell in cells) row.Cells.Add(new Cell(cell.Key, cell.Value));
-			(verb == "add" ? state.AddedRows : state.UpdatedRows).Add(row);
+			(verb == "add" ? state.AddedRows : state.UpdatedRows).Add(Row(cells));
 		}
 
 		public void Delete(string grid, string key)
@@ -103,12 +113,7 @@ namespace Welririx.UI.Web
 		public static GridState Rows(IEnumerable<IDictionary<string, string>> rows)
 		{
 			GridState state = new GridState();
-			foreach (var cells in rows)
-			{
-				GridState.GridRow row = new GridState.GridRow();
-				foreach (var cell in cells) row.Cells.Add(new Cell(cell.Key, cell.Value));
-				state.SelectedRows.Add(row);
-			}
+			foreach (var cells in rows) state.SelectedRows.Add(Row(cells));
 			return state;
 		}
 
@@ -173,10 +178,7 @@ namespace Welririx.UI.Web
 			applet.CleanUpStateSettings();
 			applets.Remove(session);
 			Out.WriteLine("applet closed " + session.Type.Name + ": " + string.Join(", ", session.CloseValues.Select(Describe)));
-			if (session.Parent != null && session.Callback != null)
-			{
-				Request(() => Run(session.Parent, true, parent => (Result)session.Callback.Method.Invoke(parent, new object[] { session.CloseValues })));
-			}
+			Deliver(session.Parent, session.Callback, session.CloseValues);
 		}
 
 		private static string Describe(object value)
