@@ -53,6 +53,7 @@ namespace Welririx.Example
 							? new object[] { Host.Rows(words.Skip(1).Select(w => Cells(new[] { w }))) }
 							: Values(words.Skip(1)));
 						break;
+					case "close": host.Close(); break;
 					case "show": host.Show(); break;
 					default: host.Fire(words[0], Values(words.Skip(1))); break;
 				}

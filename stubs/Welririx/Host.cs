@@ -75,6 +75,13 @@ namespace Welririx.UI.Web
 			Deliver(owner, callback, values);
 		}
 
+		public void Close()
+		{
+			AppletSession session = Top;
+			session.Callback = null;
+			Request(() => Run(session, true, applet => { session.CloseValues = new object[0]; return Result.Success; }));
+		}
+
 		private void Deliver(AppletSession owner, EventDelegate callback, object[] values)
 		{
 			if (owner != null && callback != null) Request(() => Run(owner, true, applet => (Result)callback.Method.Invoke(applet, new object[] { values })));
