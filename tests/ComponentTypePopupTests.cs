@@ -37,8 +37,9 @@ namespace Welririx.AssetManagement.AgencyDefined.Tests
 		public void AddStoresANewComponentType()
 		{
 			Run("open AgencyComponentTypePopupApplet 1000 NOZ");
-			Assert.Contains("grid gdSearch: 2 rows", Run("add gdSearch " + Row("SEAT"), "OnAddComponentType"));
+			Assert.Contains("grid gdSearch: 2 rows", Run("add gdSearch " + Row("SEAT", ""), "OnAddComponentType"));
 			Assert.Equal(new[] { "NOZ", "CAP", "BOLT", "SEAT" }, Codes());
+			Assert.Equal(new[] { "" }, Column("AssetTypeComponentType", "ExpireDate", r => (string)r["ComponentType.Code"] == "SEAT"));
 		}
 
 		[Theory]
@@ -57,6 +58,8 @@ namespace Welririx.AssetManagement.AgencyDefined.Tests
 			Run("open AgencyComponentTypePopupApplet 1000 NOZ");
 			Run("update gdSearch OriginalCode=NOZ1000 " + Row("NOZ", "2031-05-05"), "OnEditComponentType");
 			Assert.Equal(new[] { "2031-05-05" }, Column("AssetTypeComponentType", "ExpireDate", r => (string)r["ComponentType.Code"] == "NOZ"));
+			Run("update gdSearch OriginalCode=NOZ1000 " + Row("NOZ", ""), "OnEditComponentType");
+			Assert.Equal(new[] { "" }, Column("AssetTypeComponentType", "ExpireDate", r => (string)r["ComponentType.Code"] == "NOZ"));
 		}
 
 		[Fact]

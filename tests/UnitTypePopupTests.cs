@@ -40,9 +40,10 @@ namespace Welririx.AssetManagement.AgencyDefined.Tests
 		public void AddStoresANewUnitType()
 		{
 			Run("open AgencyUnitTypePopupApplet 1000 EA");
-			string output = Run("add sGrid " + Row("DAY", "REPL"), "OnAddNewUnitType");
+			string output = Run("add sGrid " + Row("DAY", "REPL", "", ""), "OnAddNewUnitType");
 			Assert.Contains("grid sGrid: 2 rows", output);
 			Assert.Equal(new[] { "REPL" }, Column("AssetTypeUnitType", "UnitOfWork.Code", r => (string)r["UnitType.Code"] == "DAY"));
+			Assert.Equal(new[] { "" }, Column("AssetTypeUnitType", "ExpireDate", r => (string)r["UnitType.Code"] == "DAY"));
 		}
 
 		[Theory]
@@ -62,6 +63,8 @@ namespace Welririx.AssetManagement.AgencyDefined.Tests
 			Run("open AgencyUnitTypePopupApplet 1000 EA");
 			Run("update sGrid HiddenCode=EA1000 " + Row("EA", "REPL"), "OnEditUnitType");
 			Assert.Equal(new[] { "2030-01-01" }, Column("AssetTypeUnitType", "ExpireDate", r => (string)r["UnitType.Code"] == "EA" && (string)r["UnitOfWork.Code"] == "REPL"));
+			Run("update sGrid HiddenCode=EA1000 " + Row("EA", "REPL", "2024-01-01", ""), "OnEditUnitType");
+			Assert.Equal(new[] { "" }, Column("AssetTypeUnitType", "ExpireDate", r => (string)r["UnitType.Code"] == "EA"));
 		}
 
 		[Fact]

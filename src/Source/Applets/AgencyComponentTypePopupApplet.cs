@@ -142,8 +142,8 @@ namespace Welririx.AssetManagement.AgencyDefined {
 				IAssetTypeComponentType rf = NewComponent<IAssetTypeComponentType>();
 				rf.AssetType.AssetType = _AssetTypeKey;
 				rf.ComponentType.Code = searchGrid.AddedRows[0].Cells["AssetTypeComponentType.ComponentType.Code"].Value.ToString();
-				rf.EffectiveDate = DateTime.Parse(searchGrid.AddedRows[0].Cells["AssetTypeComponentType.EffectiveDate"].Value.ToString());
-				rf.ExpireDate = DateTime.Parse(searchGrid.AddedRows[0].Cells["AssetTypeComponentType.ExpireDate"].Value.ToString());
+				rf.EffectiveDate = String.IsNullOrEmpty(searchGrid.AddedRows[0].Cells["AssetTypeComponentType.EffectiveDate"].Value.ToString()) ? NullDefault.DateTimeDefault : DateTime.Parse(searchGrid.AddedRows[0].Cells["AssetTypeComponentType.EffectiveDate"].Value.ToString());
+				rf.ExpireDate = String.IsNullOrEmpty(searchGrid.AddedRows[0].Cells["AssetTypeComponentType.ExpireDate"].Value.ToString()) ? NullDefault.DateTimeDefault : DateTime.Parse(searchGrid.AddedRows[0].Cells["AssetTypeComponentType.ExpireDate"].Value.ToString());
 
                 bool valid;
                 result += ValidateComponentType(rf, out valid, true);
@@ -180,8 +180,8 @@ namespace Welririx.AssetManagement.AgencyDefined {
                     if (result.IsSuccess && !result.IsNoDataFound)
                     {
                         rf.ComponentType.Code = row.Cells["AssetTypeComponentType.ComponentType.Code"].Value.ToString();
-                        rf.EffectiveDate = DateTime.Parse(row.Cells["AssetTypeComponentType.EffectiveDate"].Value.ToString());
-                        rf.ExpireDate = DateTime.Parse(row.Cells["AssetTypeComponentType.ExpireDate"].Value.ToString());
+                        rf.EffectiveDate = String.IsNullOrEmpty(row.Cells["AssetTypeComponentType.EffectiveDate"].Value.ToString()) ? NullDefault.DateTimeDefault : DateTime.Parse(row.Cells["AssetTypeComponentType.EffectiveDate"].Value.ToString());
+                        rf.ExpireDate = String.IsNullOrEmpty(row.Cells["AssetTypeComponentType.ExpireDate"].Value.ToString()) ? NullDefault.DateTimeDefault : DateTime.Parse(row.Cells["AssetTypeComponentType.ExpireDate"].Value.ToString());
 
                         if (row.Cells["AssetTypeComponentType.ComponentType.Code"].Value.ToString().Equals(originalCode))
                         {
@@ -208,8 +208,8 @@ namespace Welririx.AssetManagement.AgencyDefined {
                                     {
                                         rf.AssetType.AssetType = _AssetTypeKey;
                                         rf.ComponentType.Code = row.Cells["AssetTypeComponentType.ComponentType.Code"].Value.ToString();
-                                        rf.EffectiveDate = DateTime.Parse(row.Cells["AssetTypeComponentType.EffectiveDate"].Value.ToString());
-                                        rf.ExpireDate = DateTime.Parse(row.Cells["AssetTypeComponentType.ExpireDate"].Value.ToString());
+                                        rf.EffectiveDate = String.IsNullOrEmpty(row.Cells["AssetTypeComponentType.EffectiveDate"].Value.ToString()) ? NullDefault.DateTimeDefault : DateTime.Parse(row.Cells["AssetTypeComponentType.EffectiveDate"].Value.ToString());
+                                        rf.ExpireDate = String.IsNullOrEmpty(row.Cells["AssetTypeComponentType.ExpireDate"].Value.ToString()) ? NullDefault.DateTimeDefault : DateTime.Parse(row.Cells["AssetTypeComponentType.ExpireDate"].Value.ToString());
                                         result += rf.Add();
                                     }
                                 }

@@ -147,8 +147,8 @@ namespace Welririx.AssetManagement.AgencyDefined {
                 assetTypeUnitType.UnitType.Code = searchGrid.AddedRows[0].Cells["AssetTypeUnitType.UnitType.Code"].Value.ToString();
 				assetTypeUnitType.AssetType.AssetType = _AssetTypeKey;
 				assetTypeUnitType.UnitOfWork.Code = searchGrid.AddedRows[0].Cells["AssetTypeUnitType.UnitOfWork.Code"].Value.ToString();
-				assetTypeUnitType.EffectiveDate = DateTime.Parse(searchGrid.AddedRows[0].Cells["AssetTypeUnitType.EffectiveDate"].Value.ToString());
-				assetTypeUnitType.ExpireDate = DateTime.Parse(searchGrid.AddedRows[0].Cells["AssetTypeUnitType.ExpireDate"].Value.ToString());
+				assetTypeUnitType.EffectiveDate = String.IsNullOrEmpty(searchGrid.AddedRows[0].Cells["AssetTypeUnitType.EffectiveDate"].Value.ToString()) ? NullDefault.DateTimeDefault : DateTime.Parse(searchGrid.AddedRows[0].Cells["AssetTypeUnitType.EffectiveDate"].Value.ToString());
+				assetTypeUnitType.ExpireDate = String.IsNullOrEmpty(searchGrid.AddedRows[0].Cells["AssetTypeUnitType.ExpireDate"].Value.ToString()) ? NullDefault.DateTimeDefault : DateTime.Parse(searchGrid.AddedRows[0].Cells["AssetTypeUnitType.ExpireDate"].Value.ToString());
 
                 result += ValidateUnitType(assetTypeUnitType, out valid, true);
                 if (valid)
@@ -188,8 +188,8 @@ namespace Welririx.AssetManagement.AgencyDefined {
 					{
                         assetTypeUnitType.UnitType.Code = row.Cells["AssetTypeUnitType.UnitType.Code"].Value.ToString();
 						assetTypeUnitType.UnitOfWork.Code = row.Cells["AssetTypeUnitType.UnitOfWork.Code"].Value.ToString();
-						assetTypeUnitType.EffectiveDate = DateTime.Parse(row.Cells["AssetTypeUnitType.EffectiveDate"].Value.ToString());
-						assetTypeUnitType.ExpireDate = DateTime.Parse(row.Cells["AssetTypeUnitType.ExpireDate"].Value.ToString());
+						assetTypeUnitType.EffectiveDate = String.IsNullOrEmpty(row.Cells["AssetTypeUnitType.EffectiveDate"].Value.ToString()) ? NullDefault.DateTimeDefault : DateTime.Parse(row.Cells["AssetTypeUnitType.EffectiveDate"].Value.ToString());
+						assetTypeUnitType.ExpireDate = String.IsNullOrEmpty(row.Cells["AssetTypeUnitType.ExpireDate"].Value.ToString()) ? NullDefault.DateTimeDefault : DateTime.Parse(row.Cells["AssetTypeUnitType.ExpireDate"].Value.ToString());
 						
 						if (row.Cells["AssetTypeUnitType.UnitType.Code"].Value.ToString().Equals(originalCode))
 						{
@@ -217,8 +217,8 @@ namespace Welririx.AssetManagement.AgencyDefined {
 										assetTypeUnitType.AssetType.AssetType = _AssetTypeKey;
 										assetTypeUnitType.UnitType.Code = row.Cells["AssetTypeUnitType.UnitType.Code"].Value.ToString();
 										assetTypeUnitType.UnitOfWork.Code = row.Cells["AssetTypeUnitType.UnitOfWork.Code"].Value.ToString();
-										assetTypeUnitType.EffectiveDate = DateTime.Parse(row.Cells["AssetTypeUnitType.EffectiveDate"].Value.ToString());
-										assetTypeUnitType.ExpireDate = DateTime.Parse(row.Cells["AssetTypeUnitType.ExpireDate"].Value.ToString());
+										assetTypeUnitType.EffectiveDate = String.IsNullOrEmpty(row.Cells["AssetTypeUnitType.EffectiveDate"].Value.ToString()) ? NullDefault.DateTimeDefault : DateTime.Parse(row.Cells["AssetTypeUnitType.EffectiveDate"].Value.ToString());
+										assetTypeUnitType.ExpireDate = String.IsNullOrEmpty(row.Cells["AssetTypeUnitType.ExpireDate"].Value.ToString()) ? NullDefault.DateTimeDefault : DateTime.Parse(row.Cells["AssetTypeUnitType.ExpireDate"].Value.ToString());
 										result += assetTypeUnitType.Add();
 									}
                                 }

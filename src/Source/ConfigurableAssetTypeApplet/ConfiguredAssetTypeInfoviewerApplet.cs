@@ -128,7 +128,7 @@ namespace Welririx.AssetManagement.AgencyDefined
 			}
 			else
 			{
-				rtnResult = OpenWindow(PageUrl, 900, 736);
+				rtnResult += OpenWindow(PageUrl, 900, 736);
 			}
 
 			return rtnResult;
@@ -149,7 +149,7 @@ namespace Welririx.AssetManagement.AgencyDefined
  				assetType.AssetType = AssetTypeKey;
 				rtnResult = assetType.LoadByKey();
 
-				rtnResult = OpenWindow(PageUrl, 900, 736);
+				rtnResult += OpenWindow(PageUrl, 900, 736);
 				
 			}
 			else
@@ -600,7 +600,7 @@ namespace Welririx.AssetManagement.AgencyDefined
 				}
 				
 				// Update the parent asset type object to ensure saving of the new child assets
-				parentAssetType.Update();
+				rtnResult += parentAssetType.Update();
 				
 				rtnResult += RefreshChildList();
 			}
