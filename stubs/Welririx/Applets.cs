@@ -95,7 +95,6 @@ namespace Welririx.UI.Web
 		protected T FindControl<T>(string id) where T : ControlBase { return Page.Find(id) as T; }
 		protected object GetControlValueContaining(string name) { ControlBase control = Page.FindContaining(name); return control == null ? null : control.Value; }
 		protected T GetControlValueContaining<T>(string name) { return (T)GetControlValueContaining(name); }
-		protected T GetControlValContaining<T>(string name) { return GetControlValueContaining<T>(name); }
 		protected string GetDecoratedName(string name) { ControlBase control = Page.FindContaining(name); return control == null ? null : control.ID; }
 
 		protected Result SetControlValueContaining(string name, object value)

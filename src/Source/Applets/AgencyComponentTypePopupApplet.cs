@@ -91,7 +91,7 @@ namespace Welririx.AssetManagement.AgencyDefined {
         override public Result SelectRecord() {
             Result result = Result.Success;
 
-            GridState searchResults = GetControlValContaining<GridState>("gdSearch");
+            GridState searchResults = GetControlValueContaining<GridState>("gdSearch");
 
             if (searchResults != null && searchResults.SelectedRows.Count > 0) {
                 CloseModalView(true, searchResults.SelectedRows[0].Cells.GetByInternalColumnID("ItemCode").Value.ToString());
@@ -136,7 +136,7 @@ namespace Welririx.AssetManagement.AgencyDefined {
 		public Result OnAddComponentType()
 		{
 			Result result = Result.Success;
-			GridState searchGrid = GetControlValContaining<GridState>("gdSearch");
+			GridState searchGrid = GetControlValueContaining<GridState>("gdSearch");
 			if (searchGrid != null && searchGrid.AddedRows.Count > 0)
 			{
 				IAssetTypeComponentType rf = NewComponent<IAssetTypeComponentType>();
@@ -164,7 +164,7 @@ namespace Welririx.AssetManagement.AgencyDefined {
         public Result OnEditComponentType()
         {
             Result result = Result.Success;
-            GridState searchGrid = GetControlValContaining<GridState>("gdSearch");
+            GridState searchGrid = GetControlValueContaining<GridState>("gdSearch");
 			bool valid = false;
             string prefix = GetDecoratedName("gdSearch");
             if (searchGrid != null)
@@ -231,7 +231,7 @@ namespace Welririx.AssetManagement.AgencyDefined {
 		public Result OnDeleteComponentType()
 		{
 			Result result = Result.Success;
-			GridState searchGrid = GetControlValContaining<GridState>("gdSearch");
+			GridState searchGrid = GetControlValueContaining<GridState>("gdSearch");
 
             string prefix = GetDecoratedName("gdSearch");
 			if (searchGrid != null && searchGrid.DeletedKeys.Count > 0)

@@ -95,7 +95,7 @@ namespace Welririx.AssetManagement.AgencyDefined {
         override public Result SelectRecord() {
             Result result = Result.Success;
 
-            GridState searchResults = GetControlValContaining<GridState>("sGrid");
+            GridState searchResults = GetControlValueContaining<GridState>("sGrid");
             
             if (searchResults != null && searchResults.SelectedRows.Count > 0) {
                 CloseModalView(true, searchResults.SelectedRows[0].Cells.GetByInternalColumnID("Code").Value.ToString());
