@@ -24,7 +24,7 @@ namespace Welririx.AssetManagement.AgencyDefined
 		private const string BO_AssetTypeParentCollection = "ParentsOfAssetType";
 		private const string BO_AssetTypeChildCollection = "ChildrenOfAssetType";
 		private const string BO_AssetTypeEndPointCollection = "EndPointList";
-		private const string _AssetTypeNetworkEndPointCollection = "NetworkEndPointList";
+		private const string BO_AssetTypeNetworkEndPointCollection = "NetworkEndPointList";
 
 		protected override string PageUrl
 		{
@@ -100,7 +100,7 @@ namespace Welririx.AssetManagement.AgencyDefined
 			CompList.Add(parentsOfAssetType, BO_AssetTypeParentCollection);
 			CompList.Add(childrenOfAssetType, BO_AssetTypeChildCollection);
 			CompList.Add(endPointList, BO_AssetTypeEndPointCollection);
-			CompList.Add(networkEndPointList, _AssetTypeNetworkEndPointCollection);
+			CompList.Add(networkEndPointList, BO_AssetTypeNetworkEndPointCollection);
 
 			CompList.Add("Welririx.AssetManagement.AttributeTypeCollection", BO_AvailableAttributeCollection);
 			CompList.Add("Welririx.AssetManagement.AttributeTypeCollection", BO_SelectedAttributeCollection);
@@ -562,7 +562,7 @@ namespace Welririx.AssetManagement.AgencyDefined
 			endPointsOfCollection.GetParentsOfEndPoint( assetType );
 
 			// NetworkEndPoints Of Asset Type
-			IAssetTypeCollection networkEndPointsOfCollection = CompList.GetByID(_AssetTypeNetworkEndPointCollection) as IAssetTypeCollection;
+			IAssetTypeCollection networkEndPointsOfCollection = CompList.GetByID(BO_AssetTypeNetworkEndPointCollection) as IAssetTypeCollection;
 			rtnResult += networkEndPointsOfCollection.Clear();
 			networkEndPointsOfCollection.GetEndPointsOf( assetType );
 
@@ -755,8 +755,8 @@ namespace Welririx.AssetManagement.AgencyDefined
 			if(grid != null && grid.DeletedKeys.Count > 0)
 			{
 				int assetTypeKey = Converter.CastToInt(grid.DeletedKeys[0]);
-				IAssetTypeCollection parentAssetTypeCollection = CompList.GetByID(BO_AssetTypeEndPointCollection) as IAssetTypeCollection;
-				parentAssetTypeCollection.RemoveByKey( assetTypeKey );
+				IAssetTypeCollection endPointCollection = CompList.GetByID(BO_AssetTypeEndPointCollection) as IAssetTypeCollection;
+				endPointCollection.RemoveByKey( assetTypeKey );
 
 				IAssetType currentAsset = CompList.GetByID(BO_AssetType) as IAssetType;
 
@@ -791,7 +791,7 @@ namespace Welririx.AssetManagement.AgencyDefined
 				{
 					// Add to the Comp List
 					int assetTypeKey = Converter.CastToInt(gridRow.Cells.GetByInternalColumnID(BO_AssetType).Value);
-					rtnResult += AddAssetTypeToCollection(assetTypeKey, _AssetTypeNetworkEndPointCollection);
+					rtnResult += AddAssetTypeToCollection(assetTypeKey, BO_AssetTypeNetworkEndPointCollection);
 					
 					IAssetType targetAssetType = NewComponent<IAssetType>();
 					targetAssetType.AssetType = assetTypeKey;
@@ -812,7 +812,7 @@ namespace Welririx.AssetManagement.AgencyDefined
 			if(grid != null && grid.DeletedKeys.Count > 0)
 			{
 				int networkEndPoint = Converter.CastToInt(grid.DeletedKeys[0]);
-				IAssetTypeCollection networkEndPointCollection = CompList.GetByID(_AssetTypeNetworkEndPointCollection) as IAssetTypeCollection;
+				IAssetTypeCollection networkEndPointCollection = CompList.GetByID(BO_AssetTypeNetworkEndPointCollection) as IAssetTypeCollection;
 				networkEndPointCollection.RemoveByKey( networkEndPoint );
 
 				IAssetType currentAsset = CompList.GetByID(BO_AssetType) as IAssetType;
