@@ -355,19 +355,19 @@ namespace Welririx.AssetManagement.AgencyDefined
 			Result rtnResult = Result.Success;
 			if(parameters.Length > 1 && parameters[0] is String)
 			{
-				int selec = Converter.CastToInt(parameters[1]);
+				int status = Converter.CastToInt(parameters[1]);
 				IAssetType assetType = CompList.GetById<IAssetType>( BO_AssetType );
-				if(selec == 1) // Structural
+				if(status == (int)AssetDetailPageStatus.UserChanged) // Structural
 				{
 					assetType.DetailPageClass = (String)parameters[0]; 
 				}
 
-				if(selec == 3) //Custom
+				if(status == (int)AssetDetailPageStatus.UserChangedSameAsSchedule) //Custom
 				{
 					assetType.DetailPageClass = (String)parameters[0]; 
 				}
 
-				if(selec == 4) //DefaultPage
+				if(status == (int)AssetDetailPageStatus.ReturnFromLaunch) //DefaultPage
 				{
 					assetType.DetailPageClass = ""; 
 				}
