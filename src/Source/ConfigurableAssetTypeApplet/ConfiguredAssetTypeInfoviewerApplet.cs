@@ -82,7 +82,7 @@ namespace Welririx.AssetManagement.AgencyDefined
 		{
 			CompList.Clear();
 			AssetManagementConfig config = AssetType.CreateAssetConfiguration();
-			config = (AssetManagementConfig)config.CreateWritableClone();
+			config = config.CreateWritableClone();
 
 			IAssetType assetType = NewComponent<IAssetType>();
 			assetType.SetConfiguration(config);
@@ -947,7 +947,7 @@ namespace Welririx.AssetManagement.AgencyDefined
 			Result rtnResult = Result.Success;
 
             rtnResult += CallChildApplet("Welririx.AssetManagement.AgencyDefined.AssetMenuItemPopupApplet", 
-												new EventDelegate(OnReturnFromMenuPopup), (object[]) null);
+												new EventDelegate(OnReturnFromMenuPopup), null);
 			return rtnResult;
 		}
 
@@ -981,7 +981,7 @@ namespace Welririx.AssetManagement.AgencyDefined
 			Result rtnResult = Result.Success;
 			
             rtnResult += CallChildApplet("Welririx.AssetManagement.CreateNewAssetProductFamilyPopupApplet", 
-                                                new EventDelegate(OnReturnFromMenuPopup), (object[]) null);
+                                                new EventDelegate(OnReturnFromMenuPopup), null);
 	
 			return rtnResult;
 		}
@@ -1033,9 +1033,9 @@ namespace Welririx.AssetManagement.AgencyDefined
 					if(newAttachment.Catalog.URIPath.EndsWith("/") | newAttachment.Catalog.URIPath.EndsWith("\\"))
 					{
 						basePath = newAttachment.Catalog.URIPath + newAttachment.AttachmentID;
-						if (!newAttachment.Catalog.URIPath.StartsWith(Char.ToString('/')))
+						if (!newAttachment.Catalog.URIPath.StartsWith("/"))
 						{
-							basePath = Char.ToString('/') + basePath;
+							basePath = "/" + basePath;
 						}
 					}
 
