@@ -410,10 +410,10 @@ namespace Welririx.AssetManagement.AgencyDefined
             Result r = Result.Success;
             if ((parameters != null) && (parameters.Length == 1))
             {
-                String price = parameters[0].ToString();
-                if (!MenuList.ContainsKey(price))
+                String menuPath = parameters[0].ToString();
+                if (!MenuList.ContainsKey(menuPath))
                 {
-                    MenuList.Add(price, price);
+                    MenuList.Add(menuPath, menuPath);
                 }
                 r += RefreshMenuGrid();
             }
@@ -835,8 +835,8 @@ namespace Welririx.AssetManagement.AgencyDefined
             if (gs != null && gs.DeletedKeys.Count > 0)
             {
                 int assetTypeKey = Core.Converter.CastToInt(gs.DeletedKeys[0]);
-                IAssetTypeCollection NetworkendpointTypes = this.CompList.GetByID(BO_AssetTypeNetworkEndPointCollection) as IAssetTypeCollection;
-                NetworkendpointTypes.RemoveByKey(assetTypeKey);
+                IAssetTypeCollection networkEndpointTypes = this.CompList.GetByID(BO_AssetTypeNetworkEndPointCollection) as IAssetTypeCollection;
+                networkEndpointTypes.RemoveByKey(assetTypeKey);
 
                 r += RefreshEndPointList();
             }
