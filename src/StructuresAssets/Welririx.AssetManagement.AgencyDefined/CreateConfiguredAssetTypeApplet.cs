@@ -531,7 +531,7 @@ namespace Welririx.AssetManagement.AgencyDefined
                     if (atch.Catalog.URIPath.EndsWith("/") | atch.Catalog.URIPath.EndsWith("\\"))
                     {
                         url = atch.Catalog.URIPath + atch.AttachmentID;
-                        if (!atch.Catalog.URIPath.StartsWith('/'.ToString()))
+                        if (!atch.Catalog.URIPath.StartsWith("/"))
                         {
                             url = '/' + url;
                         }
@@ -1051,7 +1051,7 @@ namespace Welririx.AssetManagement.AgencyDefined
         private AssetTypeClass GetCurrentAssetTypeClass()
         {
             object oClassName = this.GetControlValueContaining("ddbClass");
-            return (AssetTypeClass)Core.Configuration.EnumerationUtil.GetValue<AssetTypeClass>(oClassName.ToString());
+            return Core.Configuration.EnumerationUtil.GetValue<AssetTypeClass>(oClassName.ToString());
         }
 
       /// <summary>
@@ -1111,7 +1111,7 @@ namespace Welririx.AssetManagement.AgencyDefined
             IAssetType oAT = (IAssetType)this.CompList.GetByID(BO_AssetType);
 
             oAT.Class = GetCurrentAssetTypeClass();
-            oAT.AssetTypeConfiguration.Key = GetCurrentParentType().ToString();
+            oAT.AssetTypeConfiguration.Key = GetCurrentParentType();
 
             r += AddChildListAssociations(ref oAT);
 
