@@ -139,17 +139,17 @@ namespace Welririx.AssetManagement.AgencyDefined {
 			GridState searchGrid = GetControlValueContaining<GridState>("gdSearch");
 			if (searchGrid != null && searchGrid.AddedRows.Count > 0)
 			{
-				IAssetTypeComponentType rf = NewComponent<IAssetTypeComponentType>();
-				rf.AssetType.AssetType = _AssetTypeKey;
-				rf.ComponentType.Code = searchGrid.AddedRows[0].Cells["AssetTypeComponentType.ComponentType.Code"].Value.ToString();
-				rf.EffectiveDate = String.IsNullOrEmpty(searchGrid.AddedRows[0].Cells["AssetTypeComponentType.EffectiveDate"].Value.ToString()) ? NullDefault.DateTimeDefault : DateTime.Parse(searchGrid.AddedRows[0].Cells["AssetTypeComponentType.EffectiveDate"].Value.ToString());
-				rf.ExpireDate = String.IsNullOrEmpty(searchGrid.AddedRows[0].Cells["AssetTypeComponentType.ExpireDate"].Value.ToString()) ? NullDefault.DateTimeDefault : DateTime.Parse(searchGrid.AddedRows[0].Cells["AssetTypeComponentType.ExpireDate"].Value.ToString());
+				IAssetTypeComponentType assetTypeComponentType = NewComponent<IAssetTypeComponentType>();
+				assetTypeComponentType.AssetType.AssetType = _AssetTypeKey;
+				assetTypeComponentType.ComponentType.Code = searchGrid.AddedRows[0].Cells["AssetTypeComponentType.ComponentType.Code"].Value.ToString();
+				assetTypeComponentType.EffectiveDate = String.IsNullOrEmpty(searchGrid.AddedRows[0].Cells["AssetTypeComponentType.EffectiveDate"].Value.ToString()) ? NullDefault.DateTimeDefault : DateTime.Parse(searchGrid.AddedRows[0].Cells["AssetTypeComponentType.EffectiveDate"].Value.ToString());
+				assetTypeComponentType.ExpireDate = String.IsNullOrEmpty(searchGrid.AddedRows[0].Cells["AssetTypeComponentType.ExpireDate"].Value.ToString()) ? NullDefault.DateTimeDefault : DateTime.Parse(searchGrid.AddedRows[0].Cells["AssetTypeComponentType.ExpireDate"].Value.ToString());
 
                 bool valid;
-                result += ValidateComponentType(rf, out valid, true);
+                result += ValidateComponentType(assetTypeComponentType, out valid, true);
                 if (valid)
                 {
-                    result += rf.Add();
+                    result += assetTypeComponentType.Add();
 
 				    if (result.IsSuccess) {
 					    result += searchGrid.AcceptEdits();
@@ -171,46 +171,46 @@ namespace Welririx.AssetManagement.AgencyDefined {
 			{
                 foreach (GridState.GridRow row in searchGrid.UpdatedRows)
 				{
-                    IAssetTypeComponentType rf = NewComponent<IAssetTypeComponentType>();
-					rf.AssetType.AssetType = _AssetTypeKey;
+                    IAssetTypeComponentType assetTypeComponentType = NewComponent<IAssetTypeComponentType>();
+					assetTypeComponentType.AssetType.AssetType = _AssetTypeKey;
                     string originalCode = row.Cells.GetByInternalColumnID("OriginalCode").Value.ToString();
                     originalCode = originalCode.Remove(originalCode.Length - _AssetTypeKey.ToString().Trim().Length);
-                    rf.ComponentType.Code = originalCode;
-                    result += rf.LoadByKey();
+                    assetTypeComponentType.ComponentType.Code = originalCode;
+                    result += assetTypeComponentType.LoadByKey();
                     if (result.IsSuccess && !result.IsNoDataFound)
                     {
-                        rf.ComponentType.Code = row.Cells["AssetTypeComponentType.ComponentType.Code"].Value.ToString();
-                        rf.EffectiveDate = String.IsNullOrEmpty(row.Cells["AssetTypeComponentType.EffectiveDate"].Value.ToString()) ? NullDefault.DateTimeDefault : DateTime.Parse(row.Cells["AssetTypeComponentType.EffectiveDate"].Value.ToString());
-                        rf.ExpireDate = String.IsNullOrEmpty(row.Cells["AssetTypeComponentType.ExpireDate"].Value.ToString()) ? NullDefault.DateTimeDefault : DateTime.Parse(row.Cells["AssetTypeComponentType.ExpireDate"].Value.ToString());
+                        assetTypeComponentType.ComponentType.Code = row.Cells["AssetTypeComponentType.ComponentType.Code"].Value.ToString();
+                        assetTypeComponentType.EffectiveDate = String.IsNullOrEmpty(row.Cells["AssetTypeComponentType.EffectiveDate"].Value.ToString()) ? NullDefault.DateTimeDefault : DateTime.Parse(row.Cells["AssetTypeComponentType.EffectiveDate"].Value.ToString());
+                        assetTypeComponentType.ExpireDate = String.IsNullOrEmpty(row.Cells["AssetTypeComponentType.ExpireDate"].Value.ToString()) ? NullDefault.DateTimeDefault : DateTime.Parse(row.Cells["AssetTypeComponentType.ExpireDate"].Value.ToString());
 
                         if (row.Cells["AssetTypeComponentType.ComponentType.Code"].Value.ToString().Equals(originalCode))
                         {
                             //The primary key will not change
-                            result += ValidateComponentType(rf, out valid, false);
+                            result += ValidateComponentType(assetTypeComponentType, out valid, false);
                             if (valid)
                             {
-                                result += rf.Update();
+                                result += assetTypeComponentType.Update();
                             }
                         }
                         else
                         {
                             //The primary key will be changed. Delete old and Add new record
-                            result += ValidateComponentType(rf, out valid, true);
+                            result += ValidateComponentType(assetTypeComponentType, out valid, true);
                             if (valid)
                             {
-                                rf.AssetType.AssetType = _AssetTypeKey;
-                                rf.ComponentType.Code = originalCode;
-                                result = rf.LoadByKey();
+                                assetTypeComponentType.AssetType.AssetType = _AssetTypeKey;
+                                assetTypeComponentType.ComponentType.Code = originalCode;
+                                result = assetTypeComponentType.LoadByKey();
                                 if (result.IsSuccess && !result.IsNoDataFound)
                                 {
-                                    result += rf.Delete();
+                                    result += assetTypeComponentType.Delete();
                                     if (result.IsSuccess)
                                     {
-                                        rf.AssetType.AssetType = _AssetTypeKey;
-                                        rf.ComponentType.Code = row.Cells["AssetTypeComponentType.ComponentType.Code"].Value.ToString();
-                                        rf.EffectiveDate = String.IsNullOrEmpty(row.Cells["AssetTypeComponentType.EffectiveDate"].Value.ToString()) ? NullDefault.DateTimeDefault : DateTime.Parse(row.Cells["AssetTypeComponentType.EffectiveDate"].Value.ToString());
-                                        rf.ExpireDate = String.IsNullOrEmpty(row.Cells["AssetTypeComponentType.ExpireDate"].Value.ToString()) ? NullDefault.DateTimeDefault : DateTime.Parse(row.Cells["AssetTypeComponentType.ExpireDate"].Value.ToString());
-                                        result += rf.Add();
+                                        assetTypeComponentType.AssetType.AssetType = _AssetTypeKey;
+                                        assetTypeComponentType.ComponentType.Code = row.Cells["AssetTypeComponentType.ComponentType.Code"].Value.ToString();
+                                        assetTypeComponentType.EffectiveDate = String.IsNullOrEmpty(row.Cells["AssetTypeComponentType.EffectiveDate"].Value.ToString()) ? NullDefault.DateTimeDefault : DateTime.Parse(row.Cells["AssetTypeComponentType.EffectiveDate"].Value.ToString());
+                                        assetTypeComponentType.ExpireDate = String.IsNullOrEmpty(row.Cells["AssetTypeComponentType.ExpireDate"].Value.ToString()) ? NullDefault.DateTimeDefault : DateTime.Parse(row.Cells["AssetTypeComponentType.ExpireDate"].Value.ToString());
+                                        result += assetTypeComponentType.Add();
                                     }
                                 }
                             }
@@ -236,13 +236,13 @@ namespace Welririx.AssetManagement.AgencyDefined {
             string prefix = GetDecoratedName("gdSearch");
 			if (searchGrid != null && searchGrid.DeletedKeys.Count > 0)
 			{
-				IAssetTypeComponentType rf = NewComponent<IAssetTypeComponentType>();
-				rf.AssetType.AssetType = _AssetTypeKey;
-                rf.ComponentType.Code = searchGrid.DeletedKeys[0].ToString();
-				result += rf.LoadByKey();
+				IAssetTypeComponentType assetTypeComponentType = NewComponent<IAssetTypeComponentType>();
+				assetTypeComponentType.AssetType.AssetType = _AssetTypeKey;
+                assetTypeComponentType.ComponentType.Code = searchGrid.DeletedKeys[0].ToString();
+				result += assetTypeComponentType.LoadByKey();
 
 				if (result.IsSuccess && !result.IsNoDataFound) {
-					result += rf.Delete();
+					result += assetTypeComponentType.Delete();
 					if (result.IsSuccess) {
 						result += PerformSearch();
 					}
