@@ -72,11 +72,9 @@ namespace Welririx.AssetManagement.AgencyDefined
                     }
                 }
             }
-            {
-                var grid = (Grid)FindControl("gMenu");
-                if (grid != null )result += grid.AddData(dTbl);
-                return result;
-            }
+            var grid = (Grid)FindControl("gMenu");
+            if (grid != null )result += grid.AddData(dTbl);
+            return result;
         }
 
         #region grid events
@@ -122,11 +120,9 @@ namespace Welririx.AssetManagement.AgencyDefined
                     }
                 }
             }
-            {
-                var grid = (GridState)GetControlValueContaining("gMenu");
-                if (grid != null) result += grid.AddData(dTbl, false);
-                return result;
-            }
+            var grid = (GridState)GetControlValueContaining("gMenu");
+            if (grid != null) result += grid.AddData(dTbl, false);
+            return result;
         }
 
         /// <summary>
