@@ -2,7 +2,7 @@ namespace Welririx.AssetManagement.AgencyDefined
 {
     using System;
     /// <summary>
-    /// Possible possible conditions that caused configuration check to fail
+    /// Possible conditions that caused configuration check to fail
     /// </summary>
     public enum RepairType
     {
