@@ -310,8 +310,8 @@ namespace Welririx.AssetManagement.AgencyDefined
                 result += assetType.Delete();
                 if (result.Code == 6012L)
                 {
-                    String loMessageWithTag1 = LoadLocalString("CannotDeleteAssetType");
-                    result = OpenMessageBox(loMessageWithTag1);
+                    String loMessageWithTag = LoadLocalString("CannotDeleteAssetType");
+                    result = OpenMessageBox(loMessageWithTag);
                 }
             }
 
